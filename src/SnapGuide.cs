@@ -2,6 +2,12 @@ using System.Drawing;
 
 namespace norneVik.Rhino.SnappingGecko
 {
+    public enum SnapGuideOrientation
+    {
+        Horizontal,
+        Vertical
+    }
+
     public class SnapGuide
     {
         public SnapGuideOrientation Orientation { get; set; }

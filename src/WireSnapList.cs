@@ -17,7 +17,7 @@ namespace norneVik.Rhino.SnappingGecko
             Guides = new Dictionary<WireSnapGuide, List<WireSnapGuide>>();
         }
 
-        public void AddWireSnap(PointF anchorGrip, IEnumerable<PointF> guideGrips, int distance, Pen pen, bool inputWire)
+        public void AddWireSnap(PointF anchorGrip, IEnumerable<PointF> guideGrips, int distance, Pen pen, bool inputWire = true)
         {
             var a = new WireSnapGuide()
             {

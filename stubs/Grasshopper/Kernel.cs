@@ -316,7 +316,7 @@ namespace Grasshopper.Kernel.Special
                 get
                 {
                     RectangleF b = ((GH_Group)DocObject).Members.Select(m => m.Attributes.Bounds).Aggregate(RectangleF.Union);
-                    b.Inflate(8, 8);
+                    b.Inflate(8, 16);
                     return b;
                 }
             }

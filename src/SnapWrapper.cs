@@ -232,15 +232,23 @@ namespace norneVik.Rhino.SnappingGecko
 
     public override GH_ObjectResponse RespondToKeyDown(GH_Canvas sender, KeyEventArgs e)
     {
-      // While an object is being moved/resized, hold the alt key to drag copy
+      // While an object is being moved/resized, hold the alt key to drag copy; a repeated
+      // key-down while it is held keeps copy mode on
       if (e.Alt && _TargetAttributes is GH_DragInteraction)
-        DragCopy = !DragCopy;
+        DragCopy = true;
 
       return _TargetAttributes.RespondToKeyDown(sender, e);
     }
 
     public override GH_ObjectResponse RespondToKeyUp(GH_Canvas sender, KeyEventArgs e)
     {
+      // Releasing the alt key ends copy mode, so the next press resets the collections again
+      if (!e.Alt)
+      {
+        DragCopy = false;
+        DragCopyReset = false;
+      }
+
       return _TargetAttributes.RespondToKeyUp(sender, e);
     }
 
@@ -270,6 +278,10 @@ namespace norneVik.Rhino.SnappingGecko
     /// </summary>
     protected GH_CanvasMouseEvent SnapMouseEvent(GH_Canvas canvas, GH_CanvasMouseEvent e)
     {
+      // Without a target there are no lists, so the event is passed on unsnapped.
+      if (_TargetObject == null)
+        return e;
+
       _ActiveHorizontalGuides.Clear();
       _ActiveVerticalGuides.Clear();
 
@@ -333,7 +345,9 @@ namespace norneVik.Rhino.SnappingGecko
         _CenterSnapList.FindVerticalGuides(e.CanvasLocation, visibleRegion, zoom, (float)SnapSettings.Instance.SnapRadius, movementDelta, ref VerticalSnaps, DragCopy);
       }
 
-      if (SnapSettings.Instance.SnapToWires)
+      // Resizing is set only after InitInteraction has built the wire guides, so they are not used
+      // while resizing.
+      if (SnapSettings.Instance.SnapToWires && !Resizing)
       {
         _WireSnapList.FindGuides(zoom, movementDelta, ref HorizontalSnaps);
       }

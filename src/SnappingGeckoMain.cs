@@ -180,9 +180,9 @@ namespace norneVik.Rhino.SnappingGecko
                 SetupMenu(ghDocEditor);
             }
 
-            // Runs only at creation; the menu clicks change settings but never call this, so the
-            // handler stays as it was set here.
-            ToggleSnappingGecko(Activated);
+            // Runs only at creation, so the handler is always attached: the menu clicks change
+            // settings only, and Canvas_MouseDown checks Activated on each press.
+            ToggleSnappingGecko(true);
         }
         #endregion
 
@@ -275,8 +275,10 @@ namespace norneVik.Rhino.SnappingGecko
 
         private void SgAboutMenuItem_Click(object sender, EventArgs e)
         {
-            AboutBox aboutBox = new AboutBox();
-            aboutBox.ShowDialog();
+            using (AboutBox aboutBox = new AboutBox())
+            {
+                aboutBox.ShowDialog();
+            }
         }
 
         private void SgSnapToWiresMenuItem_Click(object sender, EventArgs e)

@@ -120,7 +120,8 @@ namespace norneVik.Rhino.SnappingGecko.Settings
 
         /// <summary>
         /// ColourPickerClosed fires however the menu closes, carrying whatever colour is current at
-        /// that moment.
+        /// that moment. The menu is made anew on each click, so it is disposed once the close is
+        /// done.
         /// </summary>
         private void Menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
         {
@@ -129,6 +130,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
             {
                 colourPickerClosedEventHandler(this, new GH_ColourSwatchEventArgs(Colour));
             }
+            BeginInvoke(new Action(((ToolStripDropDown)sender).Dispose));
         }
 
         private void GH_MaterialPreviewControl_MouseMove(object sender, MouseEventArgs e)

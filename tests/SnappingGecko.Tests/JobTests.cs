@@ -7,6 +7,7 @@ using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI.Canvas.Interaction;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
 using norneVik.Rhino.SnappingGecko;
 using norneVik.Rhino.SnappingGecko.Settings;
 using Xunit;
@@ -21,7 +22,7 @@ namespace norneVik.Rhino.SnappingGecko.Tests
     /// </summary>
     public class JobTests
     {
-        readonly GH_Canvas canvas;
+        GH_Canvas canvas;
 
         public JobTests()
         {
@@ -38,7 +39,9 @@ namespace norneVik.Rhino.SnappingGecko.Tests
         void Raise(string handler, object args) =>
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(canvas, new[] { args });
 
-        void Mouse(string handler, int x, int y) => Raise(handler, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+        MouseEventArgs Left(int x, int y) => new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+
+        void Mouse(string handler, int x, int y) => Raise(handler, Left(x, y));
 
         void Drag(int x, int y, int dx, int dy)
         {
@@ -66,11 +69,24 @@ namespace norneVik.Rhino.SnappingGecko.Tests
 
             Mouse("OnMouseDown", 400, 290);
             Assert.IsType<SnapWrapper>(canvas.ActiveInteraction);
+            Mouse("OnMouseUp", 400, 290);
+
+            // Loaded with snapping off, the menu's toggle turns it on.
+            SnapSettings.Instance.GlobalToggle = false;
+            canvas = SnappingGeckoExample.Program.Start().Canvas;
+            Item("Toggle object snap").PerformClick();
+            Mouse("OnMouseDown", 400, 290);
+            Assert.IsType<SnapWrapper>(canvas.ActiveInteraction);
         }
 
         [Fact]
         public void Move_LandsAnEdgeOnAnotherObjectsEdge()
         {
+            // A wrapper pressed where no object lies passes the move on unsnapped.
+            var empty = new GH_CanvasMouseEvent(canvas.Viewport, Left(850, 50));
+            var wrapper = new SnapWrapper(canvas, empty, new GH_DragInteraction(canvas, empty));
+            wrapper.RespondToMouseMove(canvas, new GH_CanvasMouseEvent(canvas.Viewport, Left(860, 60)));
+
             Drag(400, 290, 0, -146);
             Assert.Equal(100, Object("Multiply").Attributes.Bounds.Top);
         }
@@ -96,6 +112,8 @@ namespace norneVik.Rhino.SnappingGecko.Tests
         {
             Mouse("OnMouseDown", 400, 290);
             Raise("OnKeyDown", new KeyEventArgs(Keys.Menu | Keys.Alt));
+            // A held key repeats its key-down.
+            Raise("OnKeyDown", new KeyEventArgs(Keys.Menu | Keys.Alt));
             Mouse("OnMouseMove", 360, 295);
             Mouse("OnMouseUp", 360, 295);
             Assert.Equal(new PointF(310, 250), Object("Multiply").Attributes.Bounds.Location);
@@ -109,6 +127,12 @@ namespace norneVik.Rhino.SnappingGecko.Tests
 
             Drag(150, 460, 20, 0);
             Assert.Equal(new RectangleF(120, 420, 250, 80), Object("Panel").Attributes.Bounds);
+
+            // The grip of a wired panel does not follow its border, so the border skips the wire.
+            ((GH_Param)((IGH_Component)Object("Multiply")).Params[1]).AddSource((IGH_Param)Object("Panel"));
+            Mouse("OnMouseDown", 200, 422);
+            Mouse("OnMouseMove", 175, 275);
+            Assert.Equal(273, Object("Panel").Attributes.Bounds.Top);
         }
 
         [Fact]

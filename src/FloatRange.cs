@@ -41,10 +41,10 @@ namespace norneVik.Rhino.SnappingGecko
         /// </summary>
         public int CompareTo(object obj)
         {
-            FloatRange comparePoint = (FloatRange)obj;
-            if (comparePoint.Start < this.Start)
+            FloatRange compareRange = (FloatRange)obj;
+            if (compareRange.Start < this.Start)
                 return 1;
-            else if (comparePoint.Start == this.Start)
+            else if (compareRange.Start == this.Start)
                 return 0;
             else
                 return -1;

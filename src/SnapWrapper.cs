@@ -406,7 +406,7 @@ namespace norneVik.Rhino.SnappingGecko
       if (_TargetAttributes is IGH_MouseInteraction)
         ((IGH_MouseInteraction)_TargetAttributes).Destroy();
       else if (Canvas != null)
-        Canvas.ActiveObject = (IGH_DocumentObject)null;
+        Canvas.ActiveObject = null;
 
       _TargetAttributes = null;
       Instances.CursorServer.ResetCursor(Canvas);

@@ -108,7 +108,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
                 _PenThickness = (int)pen.Width;
                 // Any style other than Solid reads as 1. A Dash or Dot pen therefore becomes
                 // Custom once any Pen setter runs.
-                _PenDashed = (int)pen.DashStyle == (int)DashStyle.Solid ? 0 : 1;
+                _PenDashed = pen.DashStyle == DashStyle.Solid ? 0 : 1;
 
                 OnPropertyChanged("PenColor");
                 OnPropertyChanged("PenThickness");

@@ -42,27 +42,27 @@ namespace norneVik.Rhino.SnappingGecko
         /// </summary>
         public static void ToggleSnappingGecko(bool activate)
         {
-            var cs = Instances.DocumentEditor?.Controls;
-            if (cs == null) { return; }
-            foreach (var c in cs)
+            var controls = Instances.DocumentEditor?.Controls;
+            if (controls == null) { return; }
+            foreach (var control in controls)
             {
-                if (c is Control)
+                if (control is Control)
                 {
-                    if (c is Panel p)
+                    if (control is Panel panel)
                     {
-                        foreach (var _c in p.Controls)
+                        foreach (var panelControl in panel.Controls)
                         {
-                            if (_c is Control cc)
+                            if (panelControl is Control)
                             {
-                                if (_c is GH_Canvas gc)
+                                if (panelControl is GH_Canvas canvas)
                                 {
                                     if (activate)
                                     {
-                                        gc.MouseDown += Canvas_MouseDown;
+                                        canvas.MouseDown += Canvas_MouseDown;
                                     }
                                     else
                                     {
-                                        gc.MouseDown -= Canvas_MouseDown;
+                                        canvas.MouseDown -= Canvas_MouseDown;
                                     }
                                 }
                             }
@@ -87,12 +87,12 @@ namespace norneVik.Rhino.SnappingGecko
                         // inside the drag.
                         if (canvas.ActiveInteraction != null && canvas.ActiveInteraction is GH_DragInteraction)
                         {
-                            var ght = new GH_CanvasMouseEvent(canvas.Viewport, e);
-                            var ghdi = new GH_DragInteraction(canvas, ght);
+                            var ghCanvasMouseEvent = new GH_CanvasMouseEvent(canvas.Viewport, e);
+                            var dragInteraction = new GH_DragInteraction(canvas, ghCanvasMouseEvent);
 
-                            var sgWr = new SnapWrapper(canvas, ght, ghdi);
+                            var snapWrapper = new SnapWrapper(canvas, ghCanvasMouseEvent, dragInteraction);
 
-                            canvas.ActiveInteraction = sgWr;
+                            canvas.ActiveInteraction = snapWrapper;
                         }
                         else if (canvas.ActiveObject != null)
                         {
@@ -108,11 +108,11 @@ namespace norneVik.Rhino.SnappingGecko
                                 // sizing borders; a press inside the body is left to the canvas.
                                 if (IsMouseDownOnBorders(attributes, ghCanvasMouseEvent))
                                 {
-                                    var sgWr = new SnapWrapper(canvas, ghCanvasMouseEvent, canvas.ActiveObject.Attributes)
+                                    var snapWrapper = new SnapWrapper(canvas, ghCanvasMouseEvent, canvas.ActiveObject.Attributes)
                                     {
                                         Resizing = true
                                     };
-                                    canvas.ActiveInteraction = sgWr;
+                                    canvas.ActiveInteraction = snapWrapper;
                                 }
                             }
                         }

@@ -19,30 +19,30 @@ namespace norneVik.Rhino.SnappingGecko
 
         public void AddWireSnap(PointF anchorGrip, IEnumerable<PointF> guideGrips, int distance, Pen pen, bool inputWire = true)
         {
-            var a = new WireSnapGuide()
+            var anchor = new WireSnapGuide()
             {
                 Orientation = SnapGuideOrientation.Horizontal,
                 Y = anchorGrip.Y,
                 X = anchorGrip.X,
             };
-            var g = new List<WireSnapGuide>();
+            var guides = new List<WireSnapGuide>();
 
             // Keys use reference equality, so the same grip position added twice makes two
             // entries.
-            Guides.Add(a, g);
+            Guides.Add(anchor, guides);
 
-            foreach (var gg in guideGrips)
+            foreach (var guideGrip in guideGrips)
             {
-                var wsg = new WireSnapGuide()
+                var guide = new WireSnapGuide()
                 {
                     Orientation = SnapGuideOrientation.Horizontal,
-                    Y = gg.Y,
-                    X = gg.X,
+                    Y = guideGrip.Y,
+                    X = guideGrip.X,
                     InputWire = inputWire,
                     ThresholdDistance = distance,
                     LinePen = pen
                 };
-                g.Add(wsg);
+                guides.Add(guide);
             }
         }
 

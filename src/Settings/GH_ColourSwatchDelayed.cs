@@ -32,13 +32,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
                 }
                 m_colour = value;
                 Invalidate();
-                // The handler is copied to a local before the null check so an unsubscribe between
-                // the check and the call cannot leave a null to invoke.
-                ColourChangedEventHandler colourChangedEventHandler = ColourChanged;
-                if (colourChangedEventHandler != null)
-                {
-                    colourChangedEventHandler(this, new GH_ColourSwatchEventArgs(value));
-                }
+                ColourChanged?.Invoke(this, new GH_ColourSwatchEventArgs(value));
             }
         }
 
@@ -50,9 +44,9 @@ namespace norneVik.Rhino.SnappingGecko.Settings
         {
             MouseDown += GH_ColourSwatchDelayed_MouseDown;
             MouseUp += GH_ColourSwatchDelayed_MouseUp;
-            DragDrop += GH_MaterialPreviewControl_DragDrop;
-            MouseMove += GH_MaterialPreviewControl_MouseMove;
-            DragEnter += GH_MaterialPreviewControl_DragEnter;
+            DragDrop += GH_ColourSwatchDelayed_DragDrop;
+            MouseMove += GH_ColourSwatchDelayed_MouseMove;
+            DragEnter += GH_ColourSwatchDelayed_DragEnter;
             m_colour = Color.HotPink;
             AllowDrop = true;
         }
@@ -70,10 +64,9 @@ namespace norneVik.Rhino.SnappingGecko.Settings
             }
             try
             {
-                Rectangle clientRectangle = ClientRectangle;
                 // The whole swatch is drawn as the background; OnPaint is left empty so nothing is
                 // drawn over it.
-                GH_GraphicsUtil.RenderColourIcon(e.Graphics, clientRectangle, Colour);
+                GH_GraphicsUtil.RenderColourIcon(e.Graphics, ClientRectangle, Colour);
             }
             catch (Exception)
             {
@@ -125,34 +118,30 @@ namespace norneVik.Rhino.SnappingGecko.Settings
         /// </summary>
         private void Menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
         {
-            ColourPickerClosedEventHandler colourPickerClosedEventHandler = ColourPickerClosed;
-            if (colourPickerClosedEventHandler != null)
-            {
-                colourPickerClosedEventHandler(this, new GH_ColourSwatchEventArgs(Colour));
-            }
+            ColourPickerClosed?.Invoke(this, new GH_ColourSwatchEventArgs(Colour));
             BeginInvoke(new Action(((ToolStripDropDown)sender).Dispose));
         }
 
-        private void GH_MaterialPreviewControl_MouseMove(object sender, MouseEventArgs e)
+        private void GH_ColourSwatchDelayed_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
-                int num = Math.Abs(e.X - m_mouseDownPoint.X);
-                int num2 = Math.Abs(e.Y - m_mouseDownPoint.Y);
+                int deltaX = Math.Abs(e.X - m_mouseDownPoint.X);
+                int deltaY = Math.Abs(e.Y - m_mouseDownPoint.Y);
                 // Dragging starts only after the pointer moves more than 10 pixels on either axis
                 // from the press point, so small jitters during a click do not start a drag.
-                if (num > 10 || num2 > 10)
+                if (deltaX > 10 || deltaY > 10)
                 {
-                    GH_IO.Serialization.GH_LooseChunk gH_LooseChunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
-                    gH_LooseChunk.SetDrawingColor("Colour", Colour);
+                    GH_IO.Serialization.GH_LooseChunk chunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
+                    chunk.SetDrawingColor("Colour", Colour);
                     // The colour travels as serialized XML text, so drop targets read it back
                     // through DataFormats.Text.
-                    DoDragDrop(gH_LooseChunk.Serialize_Xml(), DragDropEffects.Copy);
+                    DoDragDrop(chunk.Serialize_Xml(), DragDropEffects.Copy);
                 }
             }
         }
 
-        private void GH_MaterialPreviewControl_DragEnter(object sender, DragEventArgs e)
+        private void GH_ColourSwatchDelayed_DragEnter(object sender, DragEventArgs e)
         {
             if (!e.Data.GetDataPresent(DataFormats.Text))
             {
@@ -163,9 +152,9 @@ namespace norneVik.Rhino.SnappingGecko.Settings
                 // Text that is not a chunk with a "Colour" item is refused, and a parse failure is
                 // swallowed, which leaves the effect unchanged.
                 string xmlCore = (string)e.Data.GetData(DataFormats.Text);
-                GH_IO.Serialization.GH_LooseChunk gH_LooseChunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
-                gH_LooseChunk.Deserialize_Xml(xmlCore);
-                if (gH_LooseChunk.ItemExists("Colour"))
+                GH_IO.Serialization.GH_LooseChunk chunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
+                chunk.Deserialize_Xml(xmlCore);
+                if (chunk.ItemExists("Colour"))
                 {
                     e.Effect = DragDropEffects.Copy;
                 }
@@ -179,7 +168,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
             }
         }
 
-        private void GH_MaterialPreviewControl_DragDrop(object sender, DragEventArgs e)
+        private void GH_ColourSwatchDelayed_DragDrop(object sender, DragEventArgs e)
         {
             if (!e.Data.GetDataPresent(DataFormats.Text))
             {
@@ -188,13 +177,13 @@ namespace norneVik.Rhino.SnappingGecko.Settings
             try
             {
                 string xmlCore = (string)e.Data.GetData(DataFormats.Text);
-                GH_IO.Serialization.GH_LooseChunk gH_LooseChunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
-                gH_LooseChunk.Deserialize_Xml(xmlCore);
-                if (gH_LooseChunk.ItemExists("Colour"))
+                GH_IO.Serialization.GH_LooseChunk chunk = new GH_IO.Serialization.GH_LooseChunk("DragDropData");
+                chunk.Deserialize_Xml(xmlCore);
+                if (chunk.ItemExists("Colour"))
                 {
                     // A dropped colour goes through the setter, so it repaints and notifies like a
                     // picked one.
-                    Colour = gH_LooseChunk.GetDrawingColor("Colour");
+                    Colour = chunk.GetDrawingColor("Colour");
                 }
             }
             catch (Exception)

@@ -20,7 +20,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
             {
                 // The colour is copied back only when the picker closes, not while the user is
                 // still choosing.
-                ChildSwatch.ColourPickerClosed += new GH_ColourSwatchDelayed.ColourPickerClosedEventHandler(ChildSwatch_ColourChanged);
+                ChildSwatch.ColourPickerClosed += new GH_ColourSwatchDelayed.ColourPickerClosedEventHandler(ChildSwatch_ColourPickerClosed);
                 // The change callback does not run for the registered default, so the child is
                 // seeded with it here.
                 ChildSwatch.Colour = Colour;
@@ -42,7 +42,7 @@ namespace norneVik.Rhino.SnappingGecko.Settings
         }
 
 
-        private void ChildSwatch_ColourChanged(object sender, GH_ColourSwatchEventArgs e)
+        private void ChildSwatch_ColourPickerClosed(object sender, GH_ColourSwatchEventArgs e)
         {
             Colour = ChildSwatch.Colour;
         }
